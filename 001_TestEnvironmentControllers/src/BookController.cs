@@ -2,6 +2,8 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using TestEnvironment.Models;
 using Microsoft.AspNetCore.Mvc;
+using Microsoft.EntityFrameworkCore;
+using TestEnvironment.Data;
 
 namespace TestEnvironment.Controllers
 {
@@ -14,6 +16,13 @@ namespace TestEnvironment.Controllers
     [ApiController]
     public class BookController : ControllerBase
     {
+        private readonly LibraryContext _context;
+
+        public BookController(LibraryContext context)
+        {
+            _context = context;
+        }
+
         /// <summary>
         /// This action is synchronous, unlike the others. Its
         /// ActionResult&lt;IEnumerable&lt;Book&gt;&gt; lets the action return either a list or a
@@ -22,7 +31,7 @@ namespace TestEnvironment.Controllers
         [HttpGet]
         public ActionResult<IEnumerable<Book>> GetBooks()
         {
-            return NotFound();
+            return _context.Books.ToList();
         }
 
         /// <summary>
@@ -32,6 +41,11 @@ namespace TestEnvironment.Controllers
         [HttpGet("{id:int}")]
         public async Task<ActionResult<Book>> GetBookById(int id)
         {
+            var book = await _context.Books.FindAsync(id);
+            if (book != null)
+            {
+                return book;
+            }
             return NotFound();
         }
 
@@ -43,7 +57,7 @@ namespace TestEnvironment.Controllers
         [HttpGet("books/title-starting-with-a")]
         public async Task<IActionResult> GetBooksByTitleA()
         {
-            return NotFound();
+            return await GetBooksByTitleStartingWith("A");
         }
 
         /// <summary>
@@ -53,193 +67,206 @@ namespace TestEnvironment.Controllers
         [HttpGet("books/title-starting-with-aa")]
         public async Task<IActionResult> GetBooksByTitleAA()
         {
-            return NotFound();
+            return await GetBooksByTitleStartingWith("Ā");
         }
 
         [HttpGet("books/title-starting-with-b")]
         public async Task<IActionResult> GetBooksByTitleB()
         {
-            return NotFound();
+            return await GetBooksByTitleStartingWith("B");
         }
 
         [HttpGet("books/title-starting-with-c")]
         public async Task<IActionResult> GetBooksByTitleC()
         {
-            return NotFound();
+            return await GetBooksByTitleStartingWith("C");
         }
 
         [HttpGet("books/title-starting-with-cc")]
         public async Task<IActionResult> GetBooksByTitleCC()
         {
-            return NotFound();
+            return await GetBooksByTitleStartingWith("Č");
         }
 
         [HttpGet("books/title-starting-with-d")]
         public async Task<IActionResult> GetBooksByTitleD()
         {
-            return NotFound();
+            return await GetBooksByTitleStartingWith("D");
         }
 
         [HttpGet("books/title-starting-with-e")]
         public async Task<IActionResult> GetBooksByTitleE()
         {
-            return NotFound();
+            return await GetBooksByTitleStartingWith("E");
         }
 
         [HttpGet("books/title-starting-with-ee")]
         public async Task<IActionResult> GetBooksByTitleEE()
         {
-            return NotFound();
+            return await GetBooksByTitleStartingWith("Ē");
         }
 
         [HttpGet("books/title-starting-with-f")]
         public async Task<IActionResult> GetBooksByTitleF()
         {
-            return NotFound();
+            return await GetBooksByTitleStartingWith("F");
         }
 
         [HttpGet("books/title-starting-with-g")]
         public async Task<IActionResult> GetBooksByTitleG()
         {
-            return NotFound();
+            return await GetBooksByTitleStartingWith("G");
         }
 
         [HttpGet("books/title-starting-with-gg")]
         public async Task<IActionResult> GetBooksByTitleGG()
         {
-            return NotFound();
+            return await GetBooksByTitleStartingWith("Ģ");
         }
 
         [HttpGet("books/title-starting-with-h")]
         public async Task<IActionResult> GetBooksByTitleH()
         {
-            return NotFound();
+            return await GetBooksByTitleStartingWith("H");
         }
 
         [HttpGet("books/title-starting-with-i")]
         public async Task<IActionResult> GetBooksByTitleI()
         {
-            return NotFound();
+            return await GetBooksByTitleStartingWith("I");
         }
 
         [HttpGet("books/title-starting-with-ii")]
         public async Task<IActionResult> GetBooksByTitleII()
         {
-            return NotFound();
+            return await GetBooksByTitleStartingWith("Ī");
         }
 
         [HttpGet("books/title-starting-with-j")]
         public async Task<IActionResult> GetBooksByTitleJ()
         {
-            return NotFound();
+            return await GetBooksByTitleStartingWith("J");
         }
 
         [HttpGet("books/title-starting-with-k")]
         public async Task<IActionResult> GetBooksByTitleK()
         {
-            return NotFound();
+            return await GetBooksByTitleStartingWith("K");
         }
 
         [HttpGet("books/title-starting-with-kk")]
         public async Task<IActionResult> GetBooksByTitleKK()
         {
-            return NotFound();
+            return await GetBooksByTitleStartingWith("Ķ");
         }
 
         [HttpGet("books/title-starting-with-l")]
         public async Task<IActionResult> GetBooksByTitleL()
         {
-            return NotFound();
+            return await GetBooksByTitleStartingWith("L");
         }
 
         [HttpGet("books/title-starting-with-ll")]
         public async Task<IActionResult> GetBooksByTitleLL()
         {
-            return NotFound();
+            return await GetBooksByTitleStartingWith("Ļ");
         }
 
         [HttpGet("books/title-starting-with-m")]
         public async Task<IActionResult> GetBooksByTitleM()
         {
-            return NotFound();
+            return await GetBooksByTitleStartingWith("M");
         }
 
         [HttpGet("books/title-starting-with-n")]
         public async Task<IActionResult> GetBooksByTitleN()
         {
-            return NotFound();
+            return await GetBooksByTitleStartingWith("N");
         }
 
         [HttpGet("books/title-starting-with-nn")]
         public async Task<IActionResult> GetBooksByTitleNN()
         {
-            return NotFound();
+            return await GetBooksByTitleStartingWith("Ņ");
         }
 
         [HttpGet("books/title-starting-with-o")]
         public async Task<IActionResult> GetBooksByTitleO()
         {
-            return NotFound();
+            return await GetBooksByTitleStartingWith("O");
         }
 
         [HttpGet("books/title-starting-with-p")]
         public async Task<IActionResult> GetBooksByTitleP()
         {
-            return NotFound();
+            return await GetBooksByTitleStartingWith("P");
         }
 
         [HttpGet("books/title-starting-with-r")]
         public async Task<IActionResult> GetBooksByTitleR()
         {
-            return NotFound();
+            return await GetBooksByTitleStartingWith("R");
         }
 
         [HttpGet("books/title-starting-with-s")]
         public async Task<IActionResult> GetBooksByTitleS()
         {
-            return NotFound();
+            return await GetBooksByTitleStartingWith("S");
         }
 
         [HttpGet("books/title-starting-with-ss")]
         public async Task<IActionResult> GetBooksByTitleSS()
         {
-            return NotFound();
+            return await GetBooksByTitleStartingWith("Š");
         }
 
         [HttpGet("books/title-starting-with-t")]
         public async Task<IActionResult> GetBooksByTitleT()
         {
-            return NotFound();
+            return await GetBooksByTitleStartingWith("T");
         }
 
         [HttpGet("books/title-starting-with-u")]
         public async Task<IActionResult> GetBooksByTitleU()
         {
-            return NotFound();
+            return await GetBooksByTitleStartingWith("U");
         }
 
         [HttpGet("books/title-starting-with-uu")]
         public async Task<IActionResult> GetBooksByTitleUU()
         {
-            return NotFound();
+            return await GetBooksByTitleStartingWith("Ū");
         }
 
         [HttpGet("books/title-starting-with-v")]
         public async Task<IActionResult> GetBooksByTitleV()
         {
-            return NotFound();
+            return await GetBooksByTitleStartingWith("V");
         }
 
         [HttpGet("books/title-starting-with-z")]
         public async Task<IActionResult> GetBooksByTitleZ()
         {
-            return NotFound();
+            return await GetBooksByTitleStartingWith("Z");
         }
 
         [HttpGet("books/title-starting-with-zz")]
         public async Task<IActionResult> GetBooksByTitleZZ()
         {
-            return NotFound();
+            return await GetBooksByTitleStartingWith("Ž");
+        }
+
+        /// <summary>
+        /// Serves all the title-starting-with routes. SQLite folds case only for ASCII letters, so
+        /// the title's start is compared with the letter's capital and small forms.
+        /// </summary>
+        private async Task<IActionResult> GetBooksByTitleStartingWith(string letter)
+        {
+            string capital = letter.ToUpperInvariant();
+            string small = letter.ToLowerInvariant();
+            return Ok(await _context.Books
+                .Where(b => b.Title.StartsWith(capital) || b.Title.StartsWith(small))
+                .ToListAsync());
         }
 
         /// <summary>
@@ -249,7 +276,9 @@ namespace TestEnvironment.Controllers
         [HttpPost]
         public async Task<ActionResult> CreateBook(Book book)
         {
-            return NotFound();
+            _context.Books.Add(book);
+            await _context.SaveChangesAsync();
+            return Ok(book);
         }
 
         /// <summary>
@@ -259,6 +288,13 @@ namespace TestEnvironment.Controllers
         [HttpPut]
         public async Task<ActionResult> UpdateBook(Book book)
         {
+            var stored = await _context.Books.FindAsync(book.Id);
+            if (stored != null)
+            {
+                stored.Title = book.Title;
+                await _context.SaveChangesAsync();
+                return Ok();
+            }
             return NotFound();
         }
 
@@ -269,6 +305,13 @@ namespace TestEnvironment.Controllers
         [HttpDelete("{id:int}")]
         public async Task<ActionResult> DeleteBook(int id)
         {
+            var book = await _context.Books.FindAsync(id);
+            if (book != null)
+            {
+                _context.Books.Remove(book);
+                await _context.SaveChangesAsync();
+                return Ok();
+            }
             return NotFound();
         }
     }

@@ -14,10 +14,17 @@ namespace TestEnvironment.Controllers
     [ApiController]
     public class ReviewController : ControllerBase
     {
+        private readonly LibraryContext _context;
+
+        public ReviewController(LibraryContext context)
+        {
+            _context = context;
+        }
+
         [HttpGet]
         public ActionResult<IEnumerable<Review>> GetReviews()
         {
-            return new List<Review>();
+            return _context.Reviews.ToList();
         }
 
         /// <summary>
@@ -27,13 +34,20 @@ namespace TestEnvironment.Controllers
         [HttpGet("{id:int}")]
         public async Task<ActionResult<Review>> GetReviewById(int id)
         {
-            return new Review();
+            var review = await _context.Reviews.FindAsync(id);
+            if (review == null)
+            {
+                return NotFound();
+            }
+            return review;
         }
 
         [HttpPost]
         public async Task<ActionResult> CreateReview(Review review)
         {
-            return Ok();
+            _context.Reviews.Add(review);
+            await _context.SaveChangesAsync();
+            return Ok(review);
         }
 
         /// <summary>
@@ -42,12 +56,26 @@ namespace TestEnvironment.Controllers
         [HttpPut]
         public async Task<ActionResult> UpdateReview(Review review)
         {
+            var stored = await _context.Reviews.FindAsync(review.Id);
+            if (stored == null)
+            {
+                return NotFound();
+            }
+            stored.Text = review.Text;
+            await _context.SaveChangesAsync();
             return Ok();
         }
 
         [HttpDelete("{id:int}")]
         public async Task<ActionResult> DeleteReview(int id)
         {
+            var review = await _context.Reviews.FindAsync(id);
+            if (review == null)
+            {
+                return NotFound();
+            }
+            _context.Reviews.Remove(review);
+            await _context.SaveChangesAsync();
             return Ok();
         }
     }
