@@ -30,7 +30,7 @@ namespace TestEnvironnement
         public EVCCNARTestEnvironment()
         {
             utils = new Utils();
-            IPAddress dstIP = new IPAddress(new byte[] { 192, 168, 0, 141 });
+            IPAddress dstIP = IPAddress.Parse(Properties.Settings.Default.TraceServerIpAddress);
             // Create the IP connection to the brick daemon
             tinkerForgeIpcon = new IPConnection();
             tinkerForgeIpcon.Connect("localhost", 4223);

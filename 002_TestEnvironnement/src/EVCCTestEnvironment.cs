@@ -35,7 +35,7 @@ namespace TestEnvironnement{
                 this.utils = new Utils();
 
                 // Captured traffic sent to this address is what the result logger records.
-                IPAddress destinationIp = new IPAddress(new byte[] { 192, 168, 0, 141 });
+                IPAddress destinationIp = IPAddress.Parse(Properties.Settings.Default.TraceServerIpAddress);
 
                 this.tinkerForgeIpcon = new IPConnection(); // Create IP connection
                 // Expects the Tinkerforge brick daemon on the local machine at its default port
@@ -123,10 +123,10 @@ namespace TestEnvironnement{
 
         public EVCCTestEnvironment() {
             this.utils = new Utils();
-            this.ipAddress = new IPAddress(new byte[] { 192, 168, 0, 8 });
+            this.ipAddress = IPAddress.Parse(Properties.Settings.Default.DeviceIpAddress);
             this.modbusSerialPort = new SerialPort("COM11", 19200 , Parity.None);
             SerialPort serialPort = new SerialPort("COM10", 115200, Parity.None);
-            IPAddress destinationIp = new IPAddress(new byte[] { 192, 168, 0, 141 });
+            IPAddress destinationIp = IPAddress.Parse(Properties.Settings.Default.TraceServerIpAddress);
             
             pcapCommunicator = PcapWrapper.openCommunicator("USB2.0 to Fast Ethernet");
 

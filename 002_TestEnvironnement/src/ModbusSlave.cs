@@ -121,7 +121,7 @@ namespace TestEnvironnement
 
       public bool[] ReadCoils(RegisterSet registerAddress, int noOfDataPoints)
       {
-          return modbusMaster.ReadCoils(slaveAddress, toUshort((RegisterSet)registerAddress), 1);
+          return modbusMaster.ReadCoils(slaveAddress, toUshort((RegisterSet)registerAddress), (ushort)noOfDataPoints);
       }
 
       public Boolean ReadDiscreteInput(RegisterSet registerAddress)

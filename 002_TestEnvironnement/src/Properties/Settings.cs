@@ -15,5 +15,29 @@ namespace TestEnvironnement.Properties {
                 return defaultInstance;
             }
         }
+        
+        /// <summary>
+        /// Address of the device under test, reached by Modbus TCP on port 502.
+        /// </summary>
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("192.168.0.8")]
+        public string DeviceIpAddress {
+            get {
+                return ((string)(this["DeviceIpAddress"]));
+            }
+        }
+        
+        /// <summary>
+        /// Address of the trace server that streams the monitor and device traces.
+        /// </summary>
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("192.168.0.141")]
+        public string TraceServerIpAddress {
+            get {
+                return ((string)(this["TraceServerIpAddress"]));
+            }
+        }
     }
 }

@@ -55,7 +55,9 @@ namespace TestEnvironnement.Definitions.Modbus
     public enum InputConfig : ushort
     {
         WithoutPullup = 0,
-        WithPullup = 1
+        WithPullup = 1,
+        /// <summary>Input 5 read as a push button, with the pullup.</summary>
+        PUSH_BUTTON = WithPullup
     }
 
     // =========================================================================
@@ -117,6 +119,30 @@ namespace TestEnvironnement.Definitions.Modbus
         CONFIGURATION_BELROVO_GREEN = 46
     }
 
+    /// <summary>Default function of output 0 (register 5500).</summary>
+    public enum FunctionDefinitionOut0 : ushort
+    {
+        CONFIGURATION_FCT_DEF_OUT0_NEG_DRIVING_ENABLED = 0
+    }
+
+    /// <summary>Default function of output 1 (register 5501).</summary>
+    public enum FunctionDefinitionOut1 : ushort
+    {
+        CONFIGURATION_FCT_DEF_OUT1_NEG_FORCE_NO_V2G = 0
+    }
+
+    /// <summary>Default function of output 2 (register 5502).</summary>
+    public enum FunctionDefinitionOut2 : ushort
+    {
+        CONFIGURATION_FCT_DEF_OUT2_NEG_FAULT_CURRENT_DETECTED = 0
+    }
+
+    /// <summary>Default function of output 3 (register 5503).</summary>
+    public enum FunctionDefinitionOut3 : ushort
+    {
+        CONFIGURATION_FCT_DEF_OUT3_NEG_PILOT_2A_300OHM_DETECTED = 0
+    }
+
     /// <summary>
     /// Available configurations of the output behaviour.
     /// The different configuration values will create different output signals.
@@ -141,9 +167,10 @@ namespace TestEnvironnement.Definitions.Modbus
     public enum LockActuator : ushort
     {
         /// <summary>
-        /// Motor is the only actuator value, 0.
+        /// Pulse is 0, the default; Motor is 1.
         /// </summary>
-        Motor
+        PULSE = 0,
+        Motor = 1
     }
 
 }

@@ -375,6 +375,19 @@ namespace TestEnvironnement.Definitions.Modbus
 		SimulateEvState = 63001,
 		SimulateProximityPlug = 63002,
 
+		/// <summary>
+		/// Simulator board registers: input i of the controller is driven at AnalogOutput1Setting
+		/// + i; the Hal registers read back its outputs, state and duty cycle.
+		/// </summary>
+		AnalogOutput1Setting = 62100,
+		HalOutputConAnalogVoltageRead = 62200,
+		HalOutputChrAnalogVoltageRead = 62201,
+		HalOutputErrAnalogVoltageRead = 62202,
+		HalOutputOutAnalogVoltageRead = 62203,
+		HalAnalogVoltageInputRead = 62204,
+		HalLastStateMachineState = 62205,
+		HalDutyCyclePercent = 62206,
+
 		SetAsFactoryDefaults = 63332,
 		/// <summary>
 		/// KeyRegisterBegin and KeyRegister1 share address 63333; code that iterates over enum

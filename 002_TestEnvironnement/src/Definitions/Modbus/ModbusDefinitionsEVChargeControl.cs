@@ -17,6 +17,7 @@ namespace TestEnvironnement.Definitions.Modbus
         FirmwareRevisionHigh = 105,
         FirmwareRevisionLow = 106,
         ErrorCode = 107,
+        DigitalIn0 = 200,
         DigitalInEN = 201,
         DigitalInXR = 202,
         DigitalInLD = 203,
@@ -75,6 +76,7 @@ namespace TestEnvironnement.Definitions.Modbus
     {
         Disabled = 0,
         Digital = 1,
-        Analog = 2
+        Analog = 2,
+        AUTOMATIC_WITH_OVERWRITE = 3
     }
 }

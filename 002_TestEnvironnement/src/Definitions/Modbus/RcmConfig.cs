@@ -12,5 +12,11 @@ namespace TestEnvironnement.Definitions.Modbus
         ViaXR_AutomaticResetDisabled_AutomaticFunctionTestEnabled = 2,
         ViaXR_AutomaticResetEnabled_AutomaticFunctionTestDisabled = 3,
         ViaXR_AutomaticResetDisabled_AutomaticFunctionTestDisabled = 4,
+
+        /// <summary>
+        /// Names of the new firmware: FORCE_DISABLED is Disabled, AUTO the highest value.
+        /// </summary>
+        FORCE_DISABLED = Disabled,
+        AUTO = 5,
     }
 }

@@ -33,7 +33,7 @@ namespace TestEnvironnement.Definitions.Modbus
                 // The default of 200 must stay within the range of 20 to 3000.
                 list.Add(new Structure(EmobilityRegister.WeldedContactDetectionDelayConfig, 200, Persistence.EEPROM, 20, (ushort)3000));
                 list.Add(new Structure(EmobilityRegister.AllowStateDVehiclesConfig, 0, Persistence.EEPROM, 0, (ushort)1));
-                list.Add(new Structure(EmobilityRegister.RCMConfig, 0, Persistence.EEPROM, (ushort)RCMConfig.FORCE_DISABLED, (ushort)RCMConfig.AUTO));
+                list.Add(new Structure(EmobilityRegister.RCMConfig, 0, Persistence.EEPROM, (ushort)RcmConfig.FORCE_DISABLED, (ushort)RcmConfig.AUTO));
                 list.Add(new Structure(EmobilityRegister.ChargeCurrentReductionConfig, 1, Persistence.EEPROM, 0, (ushort)ChargeCurrentReductionConfig.AUTOMATIC_WITH_OVERWRITE));
                 list.Add(new Structure(EmobilityRegister.ChargeCurrentReductionAnalogValueForMinCurrent, 0, Persistence.EEPROM, 0, 65535));
                 // 0x2710 is 10000, the default analog value for maximum current.
@@ -42,7 +42,7 @@ namespace TestEnvironnement.Definitions.Modbus
             }
 
 
-            list.Add(new Structure(EmobilityRegister.Input5Configuration, (ushort)Input5Configuration.PUSH_BUTTON, Persistence.EEPROM, 0, (ushort)1));
+            list.Add(new Structure(EmobilityRegister.Input5Configuration, (ushort)InputConfig.PUSH_BUTTON, Persistence.EEPROM, 0, (ushort)1));
 
             // Function definitions for digital Outputs
             list.Add(new Structure(EmobilityRegister.FunctionDefinitionOut0, (ushort)FunctionDefinitionOut0.CONFIGURATION_FCT_DEF_OUT0_NEG_DRIVING_ENABLED, Persistence.EEPROM, 0, (ushort)100));
@@ -95,7 +95,7 @@ namespace TestEnvironnement.Definitions.Modbus
             list.Add(new Structure(EmobilityRegister.ChargeTimeHours, 0, Persistence.ReadOnly, 0, (ushort)65535));
             list.Add(new Structure(EmobilityRegister.ConnectedTimeHours, 0, Persistence.ReadOnly, 0, (ushort)65535));
             list.Add(new Structure(EmobilityRegister.ErrorStatus1, 0, Persistence.ReadOnly, 0, (ushort)65535));
-            list.Add(new Structure(EmobilityRegister.ErrorStatus1, 0, Persistence.ReadOnly, 0, (ushort)65535));
+            list.Add(new Structure(EmobilityRegister.ErrorStatus2, 0, Persistence.ReadOnly, 0, (ushort)65535));
 
 
             // Current-Limitation
