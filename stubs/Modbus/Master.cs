@@ -34,9 +34,7 @@ namespace Modbus.Device
         /// </summary>
         protected abstract byte[] Transact(byte[] frame);
 
-        public virtual void Dispose()
-        {
-        }
+        public abstract void Dispose();
 
         public bool[] ReadCoils(byte slaveAddress, ushort startAddress, ushort numberOfPoints)
         {
@@ -164,7 +162,7 @@ namespace Modbus.Device
         }
     }
 
-    /// <summary>Modbus RTU master on an open serial port (which the caller closes).</summary>
+    /// <summary>Modbus RTU master on an open serial port, which Dispose releases.</summary>
     public class ModbusSerialMaster : ModbusMaster
     {
         private readonly SerialPort port;
@@ -177,6 +175,11 @@ namespace Modbus.Device
         public static ModbusSerialMaster CreateRtu(SerialPort serialPort)
         {
             return new ModbusSerialMaster(serialPort);
+        }
+
+        public override void Dispose()
+        {
+            port.Dispose();
         }
 
         protected override byte[] Transact(byte[] frame)
