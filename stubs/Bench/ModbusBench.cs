@@ -134,7 +134,7 @@ namespace Bench
             {
                 uint start = BitConverter.ToUInt32(pdu, 3);
                 request += " addr 0x" + start.ToString("X8") + " bytes " + (pdu.Length - 7);
-                return [107, Firmware(unit, unitId, start, pdu[7..])];
+                return [107, Firmware(unit, unitId, start, pdu[1], pdu[7..])];
             }
             if (fc < 1 || fc > 6 && fc != 16)
             {
@@ -181,8 +181,11 @@ namespace Bench
             return reply;
         }
 
-        /// <summary>Function 107: start (0xFFFFFFFE), a chunk at the image's current length, or end (0xFFFFFFFF).</summary>
-        byte Firmware(ModbusUnit unit, byte unitId, uint start, byte[] data)
+        /// <summary>
+        /// Function 107: start (0xFFFFFFFE), a chunk at the image's current length, or end
+        /// (0xFFFFFFFF). A chunk holds whole 4-byte words, as many as its length byte counts.
+        /// </summary>
+        byte Firmware(ModbusUnit unit, byte unitId, uint start, byte words, byte[] data)
         {
             if (start == 0xFFFFFFFE)
             {
@@ -203,6 +206,10 @@ namespace Bench
             if (start != unit.Image.Length)
             {
                 return 3;
+            }
+            if (data.Length != words * 4)
+            {
+                return 4;
             }
             unit.Image.Write(data);
             return 0;
