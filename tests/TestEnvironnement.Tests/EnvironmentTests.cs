@@ -1,8 +1,11 @@
 using System.IO;
 using System.IO.Ports;
 using System.Linq;
+using System.Net;
 using System.Threading;
 using Bench;
+using TestEnvironnement.Definitions.Modbus;
+using TestEnvironnement.ModbusSlave.EVChargeControl;
 using TestEnvironnement.ResultLogging;
 using Xunit;
 
@@ -50,6 +53,32 @@ namespace TestEnvironnement.Tests
                 Assert.True(environment.modbusSlave.control.getRCMFunctionTest());
                 environment.simulator.simulateInputEN(true);
                 Assert.Equal(1, bench.Registers(40)[23000]);
+            }
+            finally
+            {
+                environment.close();
+            }
+        }
+
+        [Fact]
+        public void EVChargeControlSlaveConfiguresIpAndRcmAndReadsStatus()
+        {
+            EVCCTestEnvironment environment = new EVCCTestEnvironment();
+            try
+            {
+                EVChargeControlModbusSlave device = environment.modbusSlave;
+                device.configuration.setIpConfig(IPAddress.Loopback, IPAddress.Parse("255.0.0.0"), IPAddress.Parse("127.0.0.254"));
+                Assert.Equal(new ushort[] { 127, 0, 0, 1, 255, 0, 0, 0, 127, 0, 0, 254 }, bench.Registers(180)[315..327]);
+                device.configuration.setRcmConfig(RcmConfig.ViaXR_AutomaticResetEnabled_AutomaticFunctionTestDisabled);
+                Assert.Equal(RcmConfig.ViaXR_AutomaticResetEnabled_AutomaticFunctionTestDisabled, device.configuration.getRCMConfig());
+                device.control.setRCMFunctionTest(false);
+                Assert.False(device.control.getRCMFunctionTest());
+
+                bench.Bits(180)[202] = true;
+                bench.Registers(180)[100] = 'C';
+                Assert.True(device.status.getDigitalIn(2));
+                Assert.False(device.status.getDigitalIn(1));
+                Assert.Equal("C", device.status.getEVStatus());
             }
             finally
             {
