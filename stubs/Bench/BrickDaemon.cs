@@ -7,7 +7,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Threading.Tasks;
+using System.Threading;
 
 namespace Bench
 {
@@ -86,7 +86,12 @@ namespace Bench
                         return "ok";
                     case "SetMonoflop":
                         int generation = SetBit(uid, a[0], a[1] != 0);
-                        Task.Delay(a[2]).ContinueWith(_ => MonoflopDone(uid, a[0], a[1] == 0, generation));
+                        // A thread of its own, so that a busy thread pool does not delay the switch back.
+                        BenchStandIn.Background(() =>
+                        {
+                            Thread.Sleep(a[2]);
+                            MonoflopDone(uid, a[0], a[1] == 0, generation);
+                        });
                         return "ok";
                     case "SetValue":
                     case "SetVoltage":

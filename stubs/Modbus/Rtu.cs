@@ -1,7 +1,9 @@
 // Stand-in for the NModbus4 API used by this project: Modbus RTU framing over a serial port.
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO.Ports;
+using System.Threading;
 
 namespace Modbus.IO
 {
@@ -52,33 +54,32 @@ namespace Modbus.IO
 
         /// <summary>
         /// Waits up to timeoutMs (Timeout.Infinite: forever) for a first byte, then reads until the
-        /// line is quiet. Returns the frame as received, CRC included, or null on timeout.
+        /// line is quiet. Returns the frame as received, CRC included, or null on timeout. The port
+        /// is polled rather than read with a timeout: a serial read timeout is a thread pool timer,
+        /// which comes late when the pool is busy.
         /// </summary>
         internal static byte[] ReadFrame(SerialPort port, int timeoutMs)
         {
-            int oldTimeout = port.ReadTimeout;
             List<byte> frame = new List<byte>();
-            byte[] buffer = new byte[256];
-            try
+            Stopwatch clock = Stopwatch.StartNew();
+            long lastByte = 0;
+            while (frame.Count == 0 ? timeoutMs == Timeout.Infinite || clock.ElapsedMilliseconds < timeoutMs : clock.ElapsedMilliseconds - lastByte < QuietMs)
             {
-                port.ReadTimeout = timeoutMs;
-                frame.Add((byte)port.ReadByte());
-                port.ReadTimeout = QuietMs;
-                while (true)
+                int count = port.BytesToRead;
+                if (count < 0)
                 {
-                    int n = port.Read(buffer, 0, buffer.Length);
-                    frame.AddRange(new ArraySegment<byte>(buffer, 0, n));
+                    // The line hung up; a read from the port would say the same.
+                    throw new ObjectDisposedException(port.PortName, "The port is closed.");
                 }
-            }
-            catch (TimeoutException)
-            {
-            }
-            finally
-            {
-                if (port.IsOpen)
+                if (count == 0)
                 {
-                    port.ReadTimeout = oldTimeout;
+                    Thread.Sleep(1);
+                    continue;
                 }
+                byte[] buffer = new byte[count];
+                count = port.Read(buffer, 0, count);
+                frame.AddRange(new ArraySegment<byte>(buffer, 0, count));
+                lastByte = clock.ElapsedMilliseconds;
             }
             return frame.Count == 0 ? null : frame.ToArray();
         }

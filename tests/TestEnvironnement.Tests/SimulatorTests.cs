@@ -83,7 +83,7 @@ namespace TestEnvironnement.Tests
                 simulator.powerReset();
                 Assert.Equal(1, bench.BrickValue("rCj") & 1);
                 simulator.simulateFaultCurrent(100);
-                Thread.Sleep(100);
+                Thread.Sleep(300);
                 Assert.Equal(0, bench.BrickValue("rCj") & 2);
 
                 simulator.simulateInputST(true);
