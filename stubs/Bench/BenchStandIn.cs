@@ -28,6 +28,8 @@ namespace Bench
         public int BrickPort { get; set; } = 4223;
         public int MonitorTracePort { get; set; } = 50500;
         public int DeviceTracePort { get; set; } = 50501;
+        /// <summary>Largest firmware image a unit takes, in bytes.</summary>
+        public int FlashSize { get; set; } = 1 << 20;
         public string BindAddress { get; set; } = "127.0.0.1";
     }
 
@@ -46,7 +48,7 @@ namespace Bench
                 var monitorTrace = Add(new TraceServer(address, options.MonitorTracePort));
                 var deviceTrace = Add(new TraceServer(address, options.DeviceTracePort));
                 brick = Add(new BrickDaemon(address, options.BrickPort, options.Uids, monitorTrace));
-                modbus = Add(new ModbusBench(address, options.ModbusPort, options.RtuPort, deviceTrace));
+                modbus = Add(new ModbusBench(address, options.ModbusPort, options.RtuPort, options.FlashSize, deviceTrace));
             }
             catch
             {

@@ -23,14 +23,16 @@ namespace Bench
     {
         readonly Dictionary<byte, ModbusUnit> units = new Dictionary<byte, ModbusUnit>();
         readonly TraceServer trace;
+        readonly int flashSize;
         SerialPort serial;
         volatile bool running = true;
 
         public byte[] LastImage { get; private set; }
 
-        public ModbusBench(IPAddress address, int port, string rtuPort, TraceServer trace)
+        public ModbusBench(IPAddress address, int port, string rtuPort, int flashSize, TraceServer trace)
         {
             this.trace = trace;
+            this.flashSize = flashSize;
             try
             {
                 Listen(address, port, ServeTcp);
@@ -183,7 +185,8 @@ namespace Bench
 
         /// <summary>
         /// Function 107: start (0xFFFFFFFE), a chunk at the image's current length, or end
-        /// (0xFFFFFFFF). A chunk holds whole 4-byte words, as many as its length byte counts.
+        /// (0xFFFFFFFF). A chunk holds whole 4-byte words, as many as its length byte counts, and
+        /// must fit in the flash.
         /// </summary>
         byte Firmware(ModbusUnit unit, byte unitId, uint start, byte words, byte[] data)
         {
@@ -210,6 +213,10 @@ namespace Bench
             if (data.Length != words * 4)
             {
                 return 4;
+            }
+            if (unit.Image.Length + data.Length > flashSize)
+            {
+                return 2;
             }
             unit.Image.Write(data);
             return 0;

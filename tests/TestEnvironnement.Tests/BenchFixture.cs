@@ -25,7 +25,7 @@ namespace TestEnvironnement.Tests
             loopbackAlias = File.ReadAllText("/sys/class/net/lo/ifalias").Trim();
             Run("ip", "link", "set", "dev", "lo", "alias", "USB2.0 to Fast Ethernet");
             socat = LinkPorts("COM11", ".bench-rtu");
-            Bench = new BenchStandIn(new BenchOptions { RtuPort = Path.GetFullPath(".bench-rtu") });
+            Bench = new BenchStandIn(new BenchOptions { RtuPort = Path.GetFullPath(".bench-rtu"), FlashSize = 400 });
         }
 
         /// <summary>

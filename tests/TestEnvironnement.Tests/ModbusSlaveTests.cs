@@ -5,6 +5,7 @@ using System.Net;
 using Bench;
 using TestEnvironnement.Definitions.Modbus;
 using TestEnvironnement.ModbusSlave.Emobility;
+using TestEnvironnement.ModbusSlave.FirmwareUpdate;
 using Xunit;
 
 namespace TestEnvironnement.Tests
@@ -189,9 +190,17 @@ namespace TestEnvironnement.Tests
             controller.updateFirmware("firmware.bin");
             Assert.Equal(image, bench.LastImage);
 
+            FirmwareUpdateRequest chunk = new FirmwareUpdateRequest(30, 0x190, image[..8]);
+            FirmwareUpdateRequest parsed = new FirmwareUpdateRequest(0, 0, new byte[0]);
+            parsed.Initialize(chunk.MessageFrame);
+            Assert.Equal(0x190u, parsed.StartAddress);
+            Assert.Equal(image[..8], parsed.Data);
+
             File.WriteAllBytes("firmware.bin", image[..202]);
+            Assert.Throws<ArgumentException>(() => controller.updateFirmware("firmware.bin"));
+            File.WriteAllBytes("firmware.bin", image.Concat(image[..4]).ToArray());
             Exception error = Assert.Throws<Exception>(() => controller.updateFirmware("firmware.bin"));
-            Assert.Equal("PROTOCOL_ERROR_DATA_MISSING", error.Message);
+            Assert.Equal("IMAGE_TOO_LARGE", error.Message);
         }
     }
 }

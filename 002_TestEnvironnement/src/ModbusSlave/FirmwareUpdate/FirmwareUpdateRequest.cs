@@ -29,7 +29,7 @@ namespace TestEnvironnement.ModbusSlave.FirmwareUpdate
         public FirmwareUpdateRequest(byte slaveAddress, uint startAddress, byte[] data)
         {
             FunctionCode = FirmwareUpdateFunctionCode;
-            if (data.Length >= 247 && (data.Length & 0x03) == 0)
+            if (data.Length >= 247 || (data.Length & 0x03) != 0)
             {
                 throw new ArgumentException("Invalid data Length " + data.Length);
             } else
@@ -131,9 +131,9 @@ namespace TestEnvironnement.ModbusSlave.FirmwareUpdate
             this.FunctionCode = frame[1];
             this.DataLength = frame[2];
             this.Reserved = 0;
-            this.StartAddress = (uint)System.Net.IPAddress.NetworkToHostOrder(BitConverter.ToInt32(frame, 4));
+            this.StartAddress = (uint)(frame[4] | frame[5] << 8 | frame[6] << 16 | frame[7] << 24);
             this.Data = new byte[frame.Length - 8];
-            Array.Copy(frame, 8, Data, 0, DataLength);
+            Array.Copy(frame, 8, Data, 0, DataLength * 4);
 
         }
 

@@ -29,10 +29,10 @@ namespace TestEnvironnement.ModbusSlave.FirmwareUpdate
         /// </summary>
         public static void run(String filename, ModbusMaster modbusMaster, byte slaveAddress, Action<uint, long> updateStatus)
         {
-            FileStream fs = new FileStream(filename, FileMode.Open, FileAccess.Read);
+            using FileStream fs = new FileStream(filename, FileMode.Open, FileAccess.Read);
             long length = new System.IO.FileInfo(filename).Length;
             
-            BinaryReader reader = new BinaryReader(fs);
+            using BinaryReader reader = new BinaryReader(fs);
             uint position = 0;
             byte[] data;
 
