@@ -2,6 +2,7 @@ using System.IO;
 using System.IO.Ports;
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
 using System.Threading;
 using Bench;
 using TestEnvironnement.Definitions.Modbus;
@@ -70,7 +71,12 @@ namespace TestEnvironnement.Tests
                 device.configuration.setIpConfig(IPAddress.Loopback, IPAddress.Parse("255.0.0.0"), IPAddress.Parse("127.0.0.254"));
                 Assert.Equal(new ushort[] { 127, 0, 0, 1, 255, 0, 0, 0, 127, 0, 0, 254 }, bench.Registers(180)[315..327]);
                 device.configuration.setRcmConfig(RcmConfig.ViaXR_AutomaticResetEnabled_AutomaticFunctionTestDisabled);
-                Assert.Equal(RcmConfig.ViaXR_AutomaticResetEnabled_AutomaticFunctionTestDisabled, device.configuration.getRCMConfig());
+                using (TcpClient deviceTrace = new TcpClient("127.0.0.1", 50501))
+                {
+                    Thread.Sleep(100);
+                    Assert.Equal(RcmConfig.ViaXR_AutomaticResetEnabled_AutomaticFunctionTestDisabled, device.configuration.getRCMConfig());
+                    Assert.Contains("unit 180 fc 3 addr 521", new StreamReader(deviceTrace.GetStream()).ReadLine());
+                }
                 device.control.setRCMFunctionTest(false);
                 Assert.False(device.control.getRCMFunctionTest());
 

@@ -55,7 +55,7 @@ namespace TestEnvironnement.ModbusSlave.EVChargeControl
 
         public RcmConfig getRCMConfig()
         {
-            return (RcmConfig) modbusSlave.ReadSingleRegister(EVChargeControlRegister.RCMConfiguration);
+            return (RcmConfig) modbusSlave.ReadHoldingRegister(EVChargeControlRegister.RCMConfiguration);
         }
     }
 }
