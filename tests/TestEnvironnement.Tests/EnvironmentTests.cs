@@ -153,6 +153,7 @@ namespace TestEnvironnement.Tests
             trace.Write("device booted\n");
             Thread.Sleep(200);
             logger.finishTest("Suite.Serial", "Serial", "FAILED");
+            File.Open("_currentTest/monitorTrace.tab", FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
             logger.Dispose();
             monitorLink.Kill();
             traceLink.Kill();

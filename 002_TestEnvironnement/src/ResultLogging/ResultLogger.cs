@@ -39,13 +39,13 @@ namespace TestEnvironnement.ResultLogging
             clientSocket = new System.Net.Sockets.TcpClient();
             clientSocket.Connect(address.ToString(), port);
 
+            shouldRun = true;
             readerThread = new Thread(_ => reader());
             readerThread.Start();
         }
 
         public void reader()
         {
-            shouldRun = true;
             while (shouldRun)
             {
                 // Polls every 100 ms rather than blocking on Read, so shouldRun is checked again.
@@ -217,14 +217,13 @@ namespace TestEnvironnement.ResultLogging
         }
 
         /// <summary>
-        /// The first ReadExisting drops stale data. The second result is extended to the next
-        /// newline when more bytes arrive within 10 ms. It returns an empty string when nothing is
-        /// pending.
+        /// Reads what is pending; the result is extended to the next newline when more bytes
+        /// arrive within 10 ms. It returns an empty string when nothing is pending.
         /// </summary>
         private string completeLastMessage(SerialPort serial)
         {
-            serial.ReadExisting();
             string cstr = serial.ReadExisting();
+            cstr += serial.ReadExisting();
 
             if (cstr.Length == 0)
             {
@@ -282,7 +281,7 @@ namespace TestEnvironnement.ResultLogging
 
             TextWriter testInfo = new StreamWriter(newTestDirectory + "/testInfo.txt");
             testInfo.WriteLine(fullTestname);
-            testInfo.Flush();
+            testInfo.Close();
 
             if (!hasRaspberry)
             {
@@ -291,6 +290,8 @@ namespace TestEnvironnement.ResultLogging
                     collectLastData(deviceTrace, traceSerial);
                 }
                 collectLastData(monitorTrace, monitorSerial);
+                monitorTrace.Close();
+                deviceTrace.Close();
             }
             else
             {
