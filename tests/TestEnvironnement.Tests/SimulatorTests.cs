@@ -210,8 +210,8 @@ namespace TestEnvironnement.Tests
             meter.Transport.ReadTimeout = 500;
 
             EMPRO350Simulator simulator = new EMPRO350Simulator("FT1");
-            Assert.Equal(15000, meter.ReadHoldingRegisters(5, 15, 1)[0]);
             simulator.CurrentI2 = 160;
+            Assert.Equal(15000, meter.ReadHoldingRegisters(5, 15, 1)[0]);
             Assert.Equal(160, meter.ReadHoldingRegisters(5, 9, 1)[0]);
             link.Kill();
         }

@@ -16,6 +16,7 @@ namespace TestEnvironnement.Simulators
         private SerialPort slavePort;
         private Modbus.Device.ModbusSlave slave;
         private Thread thread;
+        private ManualResetEvent listening = new ManualResetEvent(false);
         private string DeviceSerialNumber;
         DataStore store = DataStoreFactory.CreateDefaultDataStore();
 
@@ -31,11 +32,12 @@ namespace TestEnvironnement.Simulators
 
         public EMPRO350Simulator(string DeviceSerialNumber)
         {
-            // The slave listens on its own thread because Listen blocks until the port closes, so
-            // the constructor returns at once while the port is opened in the background.
+            // The slave listens on its own thread because Listen blocks until the port closes; the
+            // constructor returns once the port is open and the slave is about to listen.
             thread = new Thread(new ThreadStart(this.ActivateUSBDevice));
             this.DeviceSerialNumber = DeviceSerialNumber;
             thread.Start();
+            listening.WaitOne();
         }
 
         private void ActivateUSBDevice()
@@ -66,6 +68,7 @@ namespace TestEnvironnement.Simulators
                 slave.DataStore.DataStoreWrittenTo += new EventHandler<Modbus.Data.DataStoreEventArgs>(Modbus_DataStoreWriteTo);
                 // Blocks until the port is closed or fails; only then does the using block dispose
                 // the port and "End" get printed.
+                listening.Set();
                 slave.Listen();
             };
             Console.WriteLine("End");
@@ -73,8 +76,7 @@ namespace TestEnvironnement.Simulators
 
         /// <summary>
         /// Each setter stores the value and mirrors it into its holding register under the data
-        /// store lock, so a request being served never sees a half-updated store. Setting a value
-        /// before the worker thread has created the slave throws because slave is still null.
+        /// store lock, so a request being served never sees a half-updated store.
         /// </summary>
         public int VoltageV1
         {
