@@ -142,8 +142,8 @@ namespace TestEnvironnement.Tests
             Assert.Equal(0x00020010u, status.getErrorStatus());
 
             status.setChargeTime(new TimeSpan(1, 2, 10, 30));
-            Assert.Equal(new ushort[] { 0x0A1E, 2 }, registers[24017..24019]);
-            Assert.Equal(new TimeSpan(2, 10, 30), status.getChargeTime());
+            Assert.Equal(new ushort[] { 0x0A1E, 26 }, registers[24017..24019]);
+            Assert.Equal(new TimeSpan(1, 2, 10, 30), status.getChargeTime());
             registers[24019] = 0x0105;
             registers[24020] = 3;
             Assert.Equal(new TimeSpan(3, 1, 5), status.getConnectedTime());

@@ -289,13 +289,13 @@ namespace TestEnvironnement.ModbusSlave.Emobility
         }
 
         /// <summary>
-        /// Only the Hours component is kept, so days are dropped. For example, 1 day and 3 hours is
-        /// written as 3 hours.
+        /// Whole hours, days included, go to register[1]. For example, 1 day and 3 hours is
+        /// written as 27 hours.
         /// </summary>
         private ushort[] timeSpanToRegister(TimeSpan timespan)
         {
             ushort[] time = new ushort[2];
-            time[1] = (ushort)(timespan.Hours & 0xffff);
+            time[1] = (ushort)((int)timespan.TotalHours & 0xffff);
             time[0] = (ushort)(((timespan.Minutes & 0xff) << 8) + timespan.Seconds);
             return time;
         }
