@@ -141,6 +141,7 @@ namespace TestEnvironnement
             if (!isConnected(PowerDownBricklet))
             {
                 this.PowerDownBricklet = new BrickletDualRelay(this.PowerDownBricklet.UID, this.ipcon);
+                this.PowerDownBricklet.SetResponseExpectedAll(true);
                 
                 System.Console.WriteLine("PowerDownBricklet not connected..reconnect");
 

@@ -41,32 +41,42 @@ namespace TestEnvironnement
             // The port must be open before the RTU master is created on it.
             modbusSerialPort.Open();
 
-            deviceModbus = ModbusSerialMaster.CreateRtu(modbusSerialPort);            
-            // With no retries and 500 ms timeouts, a missing reply surfaces as an exception after
-            // about half a second.
-            deviceModbus.Transport.Retries = 0;   //don't have to do retries
-            deviceModbus.Transport.ReadTimeout = 500;
-            deviceModbus.Transport.WriteTimeout = 500;
-            
+            try
+            {
+                deviceModbus = ModbusSerialMaster.CreateRtu(modbusSerialPort);            
+                // With no retries and 500 ms timeouts, a missing reply surfaces as an exception after
+                // about half a second.
+                deviceModbus.Transport.Retries = 0;   //don't have to do retries
+                deviceModbus.Transport.ReadTimeout = 500;
+                deviceModbus.Transport.WriteTimeout = 500;
+                
 
-            simulator = new EVCCNARSimulator(deviceModbus, SimulatorFactory.createElectroVehicleSimulatorAlpha(tinkerForgeIpcon), tinkerForgeIpcon);
-            
-            pcapCommunicator = PcapWrapper.openCommunicator("USB2.0 to Fast Ethernet");
-            resultLogger = new ResultLogger(pcapCommunicator, dstIP);
+                simulator = new EVCCNARSimulator(deviceModbus, SimulatorFactory.createElectroVehicleSimulatorAlpha(tinkerForgeIpcon), tinkerForgeIpcon);
+                
+                pcapCommunicator = PcapWrapper.openCommunicator("USB2.0 to Fast Ethernet");
+                resultLogger = new ResultLogger(pcapCommunicator, dstIP);
 
-            // Note the different slave addresses: the register wrapper talks to address 1, while
-            // EVCCNARSimulator reads from address 40.
-            modbusSlave = new EmobilityModbusSlave(deviceModbus, 1);            
+                // Note the different slave addresses: the register wrapper talks to address 1, while
+                // EVCCNARSimulator reads from address 40.
+                modbusSlave = new EmobilityModbusSlave(deviceModbus, 1);            
+            }
+            catch
+            {
+                // Releases the serial port and the Tinkerforge connection before rethrowing.
+                close();
+                throw;
+            }
         }
 
         public void close()
         {
-            // Only the serial port is closed here. The Tinkerforge and capture connections stay as
-            // they are.
+            // The serial port and the Tinkerforge connection are closed; the capture stays as it
+            // is.
             if (modbusSerialPort != null && modbusSerialPort.IsOpen == true)
             {
                 modbusSerialPort.Close();
             }
+            tinkerForgeIpcon.Disconnect();
         }
         
    

@@ -138,8 +138,16 @@ namespace TestEnvironnement{
             this.deviceModbusMaster.Transport.WriteTimeout = 500;
 
             // Must run before the simulator is built, because connectDevice also creates
-            // modbusSlave.
-            connectDevice();
+            // modbusSlave. If the device does not answer, COM11 is released before rethrowing.
+            try
+            {
+                connectDevice();
+            }
+            catch
+            {
+                close();
+                throw;
+            }
 
             serialPort.ReadBufferSize = 20000000;
             
@@ -207,6 +215,11 @@ namespace TestEnvironnement{
             try
             {
                 this.masterTcpClient.Close();
+            }
+            catch { }
+            try
+            {
+                this.tinkerForgeIpcon.Disconnect();
             }
             catch { }
 

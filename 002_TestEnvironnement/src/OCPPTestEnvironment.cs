@@ -6,6 +6,7 @@ namespace TestEnvironnement
     public class OCPPTestEnvironment
     {
         public OCPPBasicSimulator simulator;
+        private IPConnection ipcon;
 
         /// <summary>
         /// Connects to the local brick daemon on port 4223 and creates both vehicle simulators on
@@ -13,7 +14,7 @@ namespace TestEnvironnement
         /// </summary>
         public OCPPTestEnvironment()
         { 
-            IPConnection ipcon = new IPConnection();
+            ipcon = new IPConnection();
 
             ipcon.Connect("localhost", 4223);
           
@@ -22,7 +23,7 @@ namespace TestEnvironnement
 
         public void close()
         {
-
+            ipcon.Disconnect();
         }
 
      
