@@ -81,6 +81,16 @@ namespace Bench
                     }
                     Rtu.WriteFrame(serial, [frame[0], .. Serve("rtu", frame[0], frame[1..^2])]);
                 }
+                catch (ObjectDisposedException)
+                {
+                    // The port was closed, or the other end of the line is gone: nothing more
+                    // will come in.
+                    if (running)
+                    {
+                        Console.WriteLine("rtu: the line hung up");
+                    }
+                    return;
+                }
                 catch (Exception e)
                 {
                     if (running)
