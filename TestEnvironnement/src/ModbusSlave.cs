@@ -77,7 +77,7 @@ namespace TestEnvironnement
       public void WriteSingleRegister(RegisterSet registerAddress, ushort val)
       {
           
-         modbusMaster.WriteSingleRegister(slaveAddress, toUshort((RegisterSet)registerAddress), (UInt16)val);          
+         modbusMaster.WriteSingleRegister(slaveAddress, toUshort(registerAddress), val);          
       }
 
       /// <summary>
@@ -85,48 +85,48 @@ namespace TestEnvironnement
       /// </summary>
       public UInt16 ReadSingleRegister(RegisterSet registerAddress)
       {
-          return modbusMaster.ReadInputRegisters(slaveAddress, toUshort((RegisterSet)registerAddress), 1)[0];
+          return modbusMaster.ReadInputRegisters(slaveAddress, toUshort(registerAddress), 1)[0];
       }
 
       public UInt16 ReadHoldingRegister(RegisterSet registerAddress)
       {
-          return modbusMaster.ReadHoldingRegisters(slaveAddress, toUshort((RegisterSet)registerAddress), 1)[0];
+          return modbusMaster.ReadHoldingRegisters(slaveAddress, toUshort(registerAddress), 1)[0];
       }
 
 
       public UInt16[] ReadInputRegisters(RegisterSet registerAddress, UInt16 noOfDataPoints)
       {
-          return modbusMaster.ReadInputRegisters(slaveAddress, toUshort((RegisterSet)registerAddress), noOfDataPoints);
+          return modbusMaster.ReadInputRegisters(slaveAddress, toUshort(registerAddress), noOfDataPoints);
       }
 
       public UInt16[] ReadHoldingRegisters(RegisterSet registerAddress, UInt16 noOfDataPoints)
       {
-          return modbusMaster.ReadHoldingRegisters(slaveAddress, toUshort((RegisterSet)registerAddress), noOfDataPoints);
+          return modbusMaster.ReadHoldingRegisters(slaveAddress, toUshort(registerAddress), noOfDataPoints);
       }
 
       public void WriteMultipleRegisters(RegisterSet registerAddress, UInt16[] data)
       {
-          modbusMaster.WriteMultipleRegisters(slaveAddress, toUshort((RegisterSet)registerAddress), data);
+          modbusMaster.WriteMultipleRegisters(slaveAddress, toUshort(registerAddress), data);
       }
 
       public void WriteSingleCoil(RegisterSet registerAddress, Boolean val)
       {
-          modbusMaster.WriteSingleCoil(slaveAddress, toUshort((RegisterSet)registerAddress), val);
+          modbusMaster.WriteSingleCoil(slaveAddress, toUshort(registerAddress), val);
       }
 
       public Boolean ReadSingleCoil(RegisterSet registerAddress)
       {
-          return modbusMaster.ReadCoils(slaveAddress, toUshort((RegisterSet)registerAddress), 1)[0];
+          return modbusMaster.ReadCoils(slaveAddress, toUshort(registerAddress), 1)[0];
       }
 
       public bool[] ReadCoils(RegisterSet registerAddress, int noOfDataPoints)
       {
-          return modbusMaster.ReadCoils(slaveAddress, toUshort((RegisterSet)registerAddress), (ushort)noOfDataPoints);
+          return modbusMaster.ReadCoils(slaveAddress, toUshort(registerAddress), (ushort)noOfDataPoints);
       }
 
       public Boolean ReadDiscreteInput(RegisterSet registerAddress)
       {
-          return modbusMaster.ReadInputs(slaveAddress, toUshort((RegisterSet)registerAddress), 1)[0];
+          return modbusMaster.ReadInputs(slaveAddress, toUshort(registerAddress), 1)[0];
       }
     }
 }

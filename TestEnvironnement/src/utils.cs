@@ -43,7 +43,7 @@ namespace TestEnvironnement
             // example, 8 % gives 0 A, 9 to 10 % give 6 A, and 97 % gives 80 A.
             if (dutyCycle > 8 && dutyCycle <= 10)
             {
-                return (ushort)6;
+                return 6;
             }
             else if (dutyCycle > 10 && dutyCycle <= 85)
             {

@@ -328,7 +328,7 @@ namespace TestEnvironnement.ModbusSlave.Emobility
             catch (Exception) { }
 
             // A failed read of the low word is not caught and reaches the caller.
-            uint errorLow = (uint)modbusSlave.ReadSingleRegister(EmobilityRegister.ErrorStatus1);
+            uint errorLow = modbusSlave.ReadSingleRegister(EmobilityRegister.ErrorStatus1);
 
             return (errorLow + ((uint)errorHigh << 16));
         }
