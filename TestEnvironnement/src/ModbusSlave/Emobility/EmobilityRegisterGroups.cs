@@ -212,12 +212,12 @@ namespace TestEnvironnement.ModbusSlave.Emobility
         }
 
         /// <summary>
-        /// Analog input i is at register 26000 + i; the raw register value is returned without
-        /// scaling.
+        /// Analog input i is at register AnalogIn0 (26000) + i; the raw register value is returned
+        /// without scaling.
         /// </summary>
         public double getAnalogIn(ushort i)
         {
-            return modbusSlave.ReadSingleRegister((EmobilityRegister)(ushort)(26000 + i));
+            return modbusSlave.ReadSingleRegister((EmobilityRegister)((ushort)EmobilityRegister.AnalogIn0 + i));
         }
 
         /// <summary>
@@ -545,11 +545,12 @@ namespace TestEnvironnement.ModbusSlave.Emobility
         }
 
         /// <summary>
-        /// Output i is at register 23000 + i, and the enum value is written as its raw number.
+        /// Output i is at register SetDigitalOutput0 (23000) + i, and the enum value is written as
+        /// its raw number.
         /// </summary>
         public void setOutputStatus(ushort i, OutputBehaviour outputBehaviour)
         {
-            modbusSlave.WriteSingleRegister((EmobilityRegister)(ushort)(23000 + i), (ushort)outputBehaviour);
+            modbusSlave.WriteSingleRegister((EmobilityRegister)((ushort)EmobilityRegister.SetDigitalOutput0 + i), (ushort)outputBehaviour);
         }
 
         /// <summary>
@@ -558,7 +559,7 @@ namespace TestEnvironnement.ModbusSlave.Emobility
         /// </summary>
         public OutputBehaviour getOutputStatus(ushort i)
         {
-            return (OutputBehaviour)modbusSlave.ReadSingleRegister((EmobilityRegister)(ushort)(23000 + i));
+            return (OutputBehaviour)modbusSlave.ReadSingleRegister((EmobilityRegister)((ushort)EmobilityRegister.SetDigitalOutput0 + i));
         }
 
         public void setAllowedCurrent(ushort current)
@@ -734,16 +735,16 @@ namespace TestEnvironnement.ModbusSlave.Emobility
         }
 
         /// <summary>
-        /// Output i configuration is at register 5500 + i.
+        /// Output i configuration is at register FunctionDefinitionOut0 (5500) + i.
         /// </summary>
         public void setOutputConfiguration(ushort i, OutputConfiguration outputConfiguration)
         {
-            modbusSlave.WriteSingleRegister((EmobilityRegister)(ushort)(5500 + i), (ushort)outputConfiguration);
+            modbusSlave.WriteSingleRegister((EmobilityRegister)((ushort)EmobilityRegister.FunctionDefinitionOut0 + i), (ushort)outputConfiguration);
         }
 
         public OutputConfiguration getOutputConfiguration(ushort i)
         {
-            return (OutputConfiguration)modbusSlave.ReadSingleRegister((EmobilityRegister)(ushort)(5500 + i));
+            return (OutputConfiguration)modbusSlave.ReadSingleRegister((EmobilityRegister)((ushort)EmobilityRegister.FunctionDefinitionOut0 + i));
         }
 
         public ushort getDip1Config()
@@ -758,17 +759,17 @@ namespace TestEnvironnement.ModbusSlave.Emobility
 
 
         /// <summary>
-        /// Output i behaviour is at register 5600 + i. This differs from Control.setOutputStatus,
-        /// which uses 23000 + i.
+        /// Output i behaviour is at register OuputBehaviourOut0 (5600) + i. This differs from
+        /// Control.setOutputStatus, which uses SetDigitalOutput0 + i.
         /// </summary>
         public void setOutputBehaviour(ushort i, OutputBehaviour outputBehaviour)
         {
-            modbusSlave.WriteSingleRegister((EmobilityRegister)(ushort)(5600 + i), (ushort)outputBehaviour);
+            modbusSlave.WriteSingleRegister((EmobilityRegister)((ushort)EmobilityRegister.OuputBehaviourOut0 + i), (ushort)outputBehaviour);
         }
 
         public OutputBehaviour getOutputBehaviour(ushort i)
         {
-            return (OutputBehaviour)modbusSlave.ReadSingleRegister((EmobilityRegister)(ushort)(5600 + i));
+            return (OutputBehaviour)modbusSlave.ReadSingleRegister((EmobilityRegister)((ushort)EmobilityRegister.OuputBehaviourOut0 + i));
         }
 
         public void setStandbyConfig(StandbyConfig standbyConfig)
