@@ -238,9 +238,7 @@ namespace TestEnvironnement
                             // tFalling.
                             if (tFalling == 0)
                             {
-                                DateTime now = DateTime.Now;
-                                TimeSpan difference = now.Subtract(startTimeFallingEdge);
-                                tFalling = (int)difference.TotalMilliseconds;
+                                tFalling = (int)DateTime.Now.Subtract(startTimeFallingEdge).TotalMilliseconds;
                             }
                         }
                     }
@@ -260,9 +258,7 @@ namespace TestEnvironnement
                         {
                             if (tRising == 0)
                             {
-                                DateTime now = DateTime.Now;
-                                TimeSpan difference = now.Subtract(startTimeRisingEdge);
-                                tRising = (int)difference.TotalMilliseconds;
+                                tRising = (int)DateTime.Now.Subtract(startTimeRisingEdge).TotalMilliseconds;
                             }
                         }
 

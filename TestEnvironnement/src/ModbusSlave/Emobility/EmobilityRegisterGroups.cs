@@ -120,8 +120,7 @@ namespace TestEnvironnement.ModbusSlave.Emobility
 
         public ushort[] getProductionDate()
         {
-            ushort[] ProductionDate = modbusSlave.ReadHoldingRegisters(EmobilityRegister.ProductionDateBegin, 2);
-            return ProductionDate;
+            return modbusSlave.ReadHoldingRegisters(EmobilityRegister.ProductionDateBegin, 2);
         }
 
         /// <summary>
